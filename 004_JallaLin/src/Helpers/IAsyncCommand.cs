@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace JallaLin.Helpers
+{
+    /// <summary>
+    /// T is contravariant, so a command taking a base type can be used where a derived type is
+    /// expected.
+    /// </summary>
+    public interface IAsyncCommand<in T> : IRaiseCanExecuteChanged
+    {
+        Task ExecuteAsync(T obj);
+        bool CanExecute(object obj);
+        ICommand Command { get; }
+    }
+
+    public interface IRaiseCanExecuteChanged
+    {
+        void RaiseCanExecuteChanged();
+    }  
+}
