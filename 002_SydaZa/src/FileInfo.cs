@@ -130,7 +130,7 @@ namespace SydaZa
             }
         }
         //============================
-        public static VaultElement GetVaultElement(string path)
+        public static VaultElement GetVaultElement(this string path)
         {
             var vaultDataModel = new VaultElement();
             try

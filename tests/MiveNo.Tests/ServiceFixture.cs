@@ -36,6 +36,7 @@ namespace MiveNo.Tests
       ServiceUrl = $"http://127.0.0.1:{port}/api";
       Registry.SetValue(SettingsKey, "ServiceUrl", ServiceUrl);
       Registry.SetValue(SettingsKey, "AuthUrl", $"http://127.0.0.1:{port}/auth");
+      RestService.LogOut();
     }
 
     public static int FreePort()

@@ -42,7 +42,7 @@ namespace SydaZa.Model
     {
       return Task.Factory.StartNew(() =>
       {
-        var source = RestService.GetOrCreateSource(SourceType.Vault.ToString(),VaultID,VaultName,VaultRootFolder);
+        var source = RestService.GetOrCreateSource(SourceType.SOLIDWORKS_PDM.ToString(),VaultID,VaultName,VaultRootFolder);
         return source.Id;
       });
     }
