@@ -38,7 +38,7 @@ namespace JallaLin.Helpers
     /// Async command that reports CanExecute as false while a run is in progress, so a bound
     /// control cannot start a second run before the first ends.
     /// </summary>
-    public class AwaitableDelegateCommand<T> : NotifyPropertyChangedBase, IAsyncCommand<T>
+    public class AwaitableDelegateCommand<T> : NotifyPropertyChangedBase, IAsyncCommand<T>, ICommand
     {
         private readonly Func<T, Task> _executeMethod;
         private readonly DelegateCommand<T> _underlyingCommand;

@@ -72,10 +72,8 @@ namespace JallaLin.Helpers
         /// <param name="message">Message that will be shown inside the error box.</param>
         public void ShowError(string message)
         {
-            // The message argument is not displayed. The box always shows the ConnectionProblem
-            // resource text.
             Dispatcher.Invoke(() =>
-                              MessageBox.Show(Properties.Resources.ConnectionProblem,
+                              MessageBox.Show(message,
                               "Error",
                               MessageBoxButton.OK,
                               MessageBoxImage.Error));

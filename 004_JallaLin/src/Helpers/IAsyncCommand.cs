@@ -14,6 +14,13 @@ namespace JallaLin.Helpers
         ICommand Command { get; }
     }
 
+    /// <summary>
+    /// An async command whose parameter is an object.
+    /// </summary>
+    public interface IAsyncCommand : IAsyncCommand<object>
+    {
+    }
+
     public interface IRaiseCanExecuteChanged
     {
         void RaiseCanExecuteChanged();

@@ -10,7 +10,7 @@ namespace JallaLin.Helpers
         /// Converts only the direct children, lazily on enumeration; a null Children list yields an
         /// empty sequence.
         /// </summary>
-        public static IEnumerable<NodeEntity> ConvertChildrenRecursively(TreeStructure treeNode)
+        public static IEnumerable<NodeEntity> ConvertChildrenRecursively(this TreeStructure treeNode)
         {
             var childNodes = treeNode.Children;
 

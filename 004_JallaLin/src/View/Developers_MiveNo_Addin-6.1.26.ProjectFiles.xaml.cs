@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using AlreLix.REST;
 using System.Reflection;
 using JallaLin.Helpers;
-using JallaLin.Converter;
 
 namespace JallaLin.View
 {
@@ -124,7 +123,7 @@ namespace JallaLin.View
             // match ignores case.
             if (type.ToUpper() == nameof(GenericItem.TypeEnum.DIRECTORY))
             {
-                PropertyInfo propertyChild = tvi.DataContext.GetType().GetProperty(nameof(NodeEntity.Children));
+                PropertyInfo propertyChild = tvi.DataContext.GetType().GetProperty(nameof(DirectoryNode.Children));
 
                 if (propertyChild == null)
                 { 
@@ -140,11 +139,11 @@ namespace JallaLin.View
                     return; // Now only trying to get child from directories not having any children
                 }
                 // Directories are fetched by DirectoryId, while models use Id.
-                nodeId = Convert.ToInt32(tvi.DataContext.GetType().GetProperty(nameof(NodeEntity.DirectoryId)).GetValue(tvi.DataContext, null));
+                nodeId = Convert.ToInt32(tvi.DataContext.GetType().GetProperty(nameof(DirectoryNode.DirectoryId)).GetValue(tvi.DataContext, null));
             }
             else if (type.ToUpper() == nameof(GenericItem.TypeEnum.VIEWER_MODEL))
             {
-                PropertyInfo propertyChild = tvi.DataContext.GetType().GetProperty(nameof(NodeEntity.Revisions));
+                PropertyInfo propertyChild = tvi.DataContext.GetType().GetProperty(nameof(FileNode.Revisions));
 
                 if (propertyChild == null)
                 {

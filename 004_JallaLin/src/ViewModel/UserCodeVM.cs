@@ -62,7 +62,7 @@ namespace JallaLin.ViewModel
             ErrorMessage err;
             LogInStatus status = await DataProvider.LogIn(out err);
             //Logged in successfully, so the token is saved.
-            if (status == LogInStatus.LOGGED_IN_OK)
+            if (status == LogInStatus.LogIn)
             {
                 this.MainFrame.Content = new JallaLin.View.ContentPage(this.MainFrame);
                 // The token is saved only after a successful log-in.
@@ -70,7 +70,7 @@ namespace JallaLin.ViewModel
             }
             else
             {
-                // Any status other than LOGGED_IN_OK clears a stored device code and returns to
+                // Any status other than LogIn clears a stored device code and returns to
                 // the log-in page.
                 String deviceCode = RestService.getDeviceCode();
                 // Something went wrong, so we need to get rid of the Device Code.
