@@ -2,7 +2,6 @@ namespace PeltaRo
 {
   using JallaLin;
   using JallaLin.Helpers;
-  using JallaLin.Interfaces;
   using JallaLin.Model;
 
   using Microsoft.Win32;
@@ -12,7 +11,6 @@ namespace PeltaRo
   using SolidWorks.Interop.swpublished;
 
   using SolidWorksTools;
-  using SolidWorksTools.File;
 
   using System;
   using System.Collections;
