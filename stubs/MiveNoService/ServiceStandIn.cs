@@ -243,7 +243,7 @@ namespace MiveNoService
       if (revision == null)
         return null;
       Dictionary<string, byte[]> files = revisionFiles[revisionId];
-      string fileName = revision.FileName;
+      string fileName;
       byte[] bytes;
       if (files.Count == 1)
       {

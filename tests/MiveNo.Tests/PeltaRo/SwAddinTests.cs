@@ -224,7 +224,7 @@ namespace MiveNo.Tests.PeltaRo
       Assert.True(Utils.GetOtherDependenciesDoc(lone).IsEmptyAssambly);
       Assert.Null(sw.GetOpenDocument(assembly));
       Assert.Null(sw.GetOpenDocument(lone));
-      Assert.Equal(0, addin.OpenDocs.Count);
+      Assert.Empty(addin.OpenDocs);
 
       ModelDoc2 open = Open("c.sldasm");
       open.Configurations["Default"].RootComponent.Children.Add(new Component());
