@@ -156,9 +156,8 @@ namespace MiveNoService
           return new AppVersion { IsUpToDate = new Version(request.QueryString["version"]) >= new Version(latestVersion), DownloadLink = updateLink };
         if (method == "POST" && part.Length == 2 && part[1] == "external_sources")
           return FindOrCreateSource(JsonConvert.DeserializeObject<ExternalSource>(ReadBody(request)));
-        if (part.Length >= 4 && part[1] == "workspaces" && trees.ContainsKey(int.Parse(part[2])))
+        if (part.Length >= 4 && part[1] == "workspaces" && trees.TryGetValue(int.Parse(part[2]), out TreeStructure root))
         {
-          TreeStructure root = trees[int.Parse(part[2])];
           object found = Workspace(request, root, part, ref status);
           if (found != null)
             return found;
