@@ -150,11 +150,13 @@ namespace PeltaRo
 
         string iconPath = "c:\\Program Files\\MiveNo Addin\\Images\\miveno_symbol_new.png";
         addinkey.SetValue("Icon Path", iconPath);
+        addinkey.Close();
 
         keyname = "Software\\SolidWorks\\AddInsStartup\\{" + t.GUID.ToString() + "}";
         addinkey = hkcu.CreateSubKey(keyname);
         // Stored as a DWORD of 1 or 0 taken from LoadAtStartup.
         addinkey.SetValue(null, Convert.ToInt32(swAttr.LoadAtStartup), RegistryValueKind.DWord);
+        addinkey.Close();
       }
       catch (NullReferenceException nl)
       {
@@ -451,7 +453,8 @@ namespace PeltaRo
 
     /// <summary>
     /// Returns true only when no feature has external file references and no configuration's root
-    /// component has children. A null document or any other document type gives false.
+    /// component has children; a part's configurations have no root component. A null document or
+    /// any other document type gives false.
     /// </summary>
     private bool IsEmptyAssembly(IModelDoc2 document)
     {
@@ -479,7 +482,7 @@ namespace PeltaRo
       {
         Configuration configuration = document.GetConfigurationByName(configurationName);
         Component rootComponent = configuration.GetRootComponent();
-        int childrenCount = rootComponent.IGetChildrenCount();
+        int childrenCount = rootComponent?.IGetChildrenCount() ?? 0;
         if (childrenCount > 0)
           return false; // it's an over complicated assembly
       }
@@ -512,20 +515,25 @@ namespace PeltaRo
         if (modelDoc2 == null)
         {
           // Assembly windows are hidden while the file is opened and closed, and visibility is
-          // switched back on afterwards. Any exception between the two calls leaves them hidden.
+          // switched back on afterwards, also when an exception is thrown in between.
           SwApp?.DocumentVisible(false, (int)swDocumentTypes_e.swDocASSEMBLY);
-          var docSpec = (SwApp?.GetOpenDocSpec(docFilePath) as DocumentSpecification);
-          docSpec.DocumentType = (int)swDocumentTypes_e.swDocASSEMBLY;
-          docSpec.DisplayState = "Default_Display State-1";
-          docSpec.Silent = true;
-          docSpec.IgnoreHiddenComponents = true;
-          modelDoc2 = SwApp?.OpenDoc7(docSpec) as ModelDoc2;
+          try
+          {
+            var docSpec = (SwApp?.GetOpenDocSpec(docFilePath) as DocumentSpecification);
+            docSpec.DocumentType = (int)swDocumentTypes_e.swDocASSEMBLY;
+            docSpec.DisplayState = "Default_Display State-1";
+            docSpec.Silent = true;
+            docSpec.IgnoreHiddenComponents = true;
+            modelDoc2 = SwApp?.OpenDoc7(docSpec) as ModelDoc2;
 
-          // If the open fails, modelDoc2 is null and IsEmptyAssembly reports false.
-          doc.IsEmptyAssambly = IsEmptyAssembly(modelDoc2);
-
-          SwApp?.CloseDoc(docFilePath);
-          SwApp?.DocumentVisible(true, (int)swDocumentTypes_e.swDocASSEMBLY);
+            // If the open fails, modelDoc2 is null and IsEmptyAssembly reports false.
+            doc.IsEmptyAssambly = IsEmptyAssembly(modelDoc2);
+          }
+          finally
+          {
+            SwApp?.CloseDoc(docFilePath);
+            SwApp?.DocumentVisible(true, (int)swDocumentTypes_e.swDocASSEMBLY);
+          }
         }
         else
         {

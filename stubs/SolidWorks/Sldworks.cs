@@ -370,8 +370,12 @@ namespace SolidWorks.Interop.sldworks
 
   public class PartDoc : ModelDoc2
   {
+    /// <summary>
+    /// A part's configurations have no root component.
+    /// </summary>
     public PartDoc() : base((int)swDocumentTypes_e.swDocPART)
     {
+      Configurations["Default"].RootComponent = null;
     }
   }
 

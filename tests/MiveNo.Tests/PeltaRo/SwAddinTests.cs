@@ -192,6 +192,12 @@ namespace MiveNo.Tests.PeltaRo
       referencing.Features.Add(new Feature());
       referencing.Features.Add(new Feature { ExternalFileReferences = 1 });
       Assert.False(Utils.GetCurrentDocument().IsEmptyAssambly);
+
+      // A part's configuration has no root component.
+      Open("d.sldprt").Dependencies = new[] { "plate.sldprt" };
+      SWDocument part = Utils.GetCurrentDocument();
+      Assert.False(part.HasErrors);
+      Assert.True(part.IsEmptyAssambly);
     }
 
     [Fact]
@@ -230,6 +236,7 @@ namespace MiveNo.Tests.PeltaRo
       open.Configurations["Default"].RootComponent.Children.Add(new Component());
       Assert.False(Utils.GetOtherDependenciesDoc(open.GetPathName()).IsEmptyAssambly);
       Assert.Same(open, sw.GetOpenDocument(open.GetPathName()));
+      Assert.True(Utils.GetOtherDependenciesDoc(Open("d.sldprt").GetPathName()).IsEmptyAssambly);
     }
 
     [Fact]
