@@ -50,6 +50,18 @@ namespace JallaLin.Helpers
             }
         }
 
+        /// <summary>
+        /// Clear raises a Reset without OldItems, so the items are unsubscribed here first.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // IndexOf returns the first match, so an item held twice always reports its first

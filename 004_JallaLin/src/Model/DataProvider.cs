@@ -130,7 +130,7 @@ namespace JallaLin.Model
             {
                 try
                 {
-                    myLogger.Start($"GetProjectModelsAsync will call getTree for workspace id : {CurrentWorkspace.Id}");
+                    myLogger.Start($"GetProjectModelsAsync will call getTree for workspace id : {CurrentWorkspace?.Id}");
                     if (CurrentWorkspace != null)
                     {
                          int workspaceId = CurrentWorkspace.Id;

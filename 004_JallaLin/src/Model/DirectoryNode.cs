@@ -40,13 +40,14 @@ namespace JallaLin.Model
                 if (test.Id == nodeId)
                     return null;
 
-                // This returns the directory passed in when nodeId is anywhere below it, because
-                // Find searches the whole subtree. A directory whose own Id matches returns null.
+                // Find searches the whole subtree: a direct child gives this directory, a node further
+                // down gives the parent found below that child. A directory whose own Id matches
+                // returns null.
                 foreach (NodeEntity child in test.Children)
                 {
                     var result = Find(child, nodeId);
                     if (result != null)
-                        return test;
+                        return result == child ? test : FindParent(child, nodeId);
                 }
             }
             else if (node.Type.ToUpper() == "VIEWER_MODEL")

@@ -17,11 +17,11 @@ namespace JallaLin.Model
             if (treeNode.Revisions != null && treeNode.Revisions.Length != 0)
                 Revisions = treeNode.Revisions;
             RevisionsCollection = new ObservableCollection<RevisionDetails_V2>();
-            // CurrentRevisionId is preferred. Otherwise the first revision is used, which requires
-            // Revisions to hold at least one item when it is not null.
+            // CurrentRevisionId is preferred. Otherwise the first revision is used, when there is
+            // one.
             if (treeNode.CurrentRevisionId.HasValue && treeNode.CurrentRevisionId.HasValue)
                 CurrentRevision = treeNode.CurrentRevisionId.Value;
-            else if (treeNode.Revisions != null)
+            else if (Revisions != null)
                 CurrentRevision = treeNode.Revisions.First().RevisionId;
         }
 

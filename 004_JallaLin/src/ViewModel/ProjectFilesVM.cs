@@ -468,6 +468,7 @@ namespace JallaLin.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    IsDownloading = false;
                     exMessage.ShowError(ex.Message);
                     RestService.myLogger.Error("Exception : " + ex.Message);
                     RestService.myLogger.End("");
@@ -531,6 +532,7 @@ namespace JallaLin.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    IsDownloading = false;
                     exMessage.ShowError(ex.Message);
                 }
             }
@@ -795,15 +797,15 @@ namespace JallaLin.ViewModel
                 else
                 {
                     // The local node is replaced, not mutated, when revisions appear for the first
-                    // time or their count changes. Other changes with the same count and the same
-                    // name leave the local node as it is.
+                    // time, their count changes or the name changes. Other changes with the same
+                    // count and the same name leave the local node as it is.
                     if (((localItem as FileNode).Revisions == null && (srvItem as FileNode).Revisions != null)
                         || (((srvItem as FileNode).Revisions != null) && ((localItem as FileNode).Revisions != null)
                         && !((localItem as FileNode).Revisions.Length == (srvItem as FileNode).Revisions.Length)))
                     {
                         localCollection[localCollection.IndexOf(localItem)] = srvItem;
                     }
-                    if ((localItem as FileNode).DisplayName != (srvItem as FileNode).DisplayName)
+                    else if ((localItem as FileNode).DisplayName != (srvItem as FileNode).DisplayName)
                     {
                         localCollection[localCollection.IndexOf(localItem)] = srvItem;
                     }
@@ -970,10 +972,11 @@ namespace JallaLin.ViewModel
             }
         }
         /// <summary>
-        /// Stop and recreate the DataDispatchTimer
+        /// Stop and recreate the DataDispatchTimer, and stop showing the uploading file's name
         /// </summary>
         public void StopAndRecreateTimer()
         {
+            RestService.FileStartUploading -= Uploading;
             try
             {
                 timer.Stop();

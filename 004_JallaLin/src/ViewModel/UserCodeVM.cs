@@ -91,9 +91,9 @@ namespace JallaLin.ViewModel
         }
         /// <summary>
         /// The first pass does not query because the string starts empty. That makes at most 24
-        /// queries, 2 s apart, blocking the calling thread for about 48 s before giving up.
+        /// queries, 2 s apart, over about 48 s before giving up, without blocking the calling thread.
         /// </summary>
-        private void ShowUserCode()
+        private async void ShowUserCode()
         {
             int MAX_TRIES = 25;
             int SLEEP_BETWEEN_TRIES_IN_SEC = 2;
@@ -102,12 +102,12 @@ namespace JallaLin.ViewModel
             {
                 if (i != 0)
                 {
-                    Thread.Sleep(SLEEP_BETWEEN_TRIES_IN_SEC * 1000);
-                    myUserCodeCollected = DataProvider.getUserCodeforSignIn().Result;
+                    await Task.Delay(SLEEP_BETWEEN_TRIES_IN_SEC * 1000);
+                    myUserCodeCollected = await DataProvider.getUserCodeforSignIn();
                 }
                 if (!(String.IsNullOrEmpty(myUserCodeCollected)))
                 {
-                    this.userCodeCollected = myUserCodeCollected;
+                    this.UserCodeCollected = myUserCodeCollected;
                     return;
                 }
             }

@@ -47,6 +47,10 @@ namespace MiveNo.Tests.JallaLin
       var frame = Assert.IsType<FileNode>(nodes[1]);
       Assert.Equal(40, frame.CurrentRevision);
       Assert.Equal(1, frame.RevisionsNum);
+
+      var empty = new FileNode(JsonConvert.DeserializeObject<TreeStructure>(@"{ ""id"": 16, ""type"": ""viewer_model"", ""user_id"": 7, ""revisions"": [] }"));
+      Assert.Equal(0, empty.CurrentRevision);
+      Assert.Null(empty.RevisionsNum);
     }
 
     [Fact]
@@ -60,7 +64,8 @@ namespace MiveNo.Tests.JallaLin
       Assert.Null(parts.Find(14));
       Assert.Same(nodes[1], nodes[1].Find(14));
       Assert.Null(nodes[1].Find(13));
-      Assert.Same(parts, parts.FindParent(13));
+      Assert.Same(parts, parts.FindParent(12));
+      Assert.Same(parts.Children[1], parts.FindParent(13));
     }
   }
 }
