@@ -124,9 +124,9 @@ namespace SydaZa
                 // LocalVersion comes from the history entry, not from GetLocalVersionNo.
                 element.LocalVersion = item.mlVersion;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // ignored
+                element.SetErrorMsg(ex.Message);
             }
         }
         //============================
