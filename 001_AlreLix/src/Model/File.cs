@@ -53,9 +53,9 @@ namespace AlreLix.Model
         {
             get
             {
-                // An empty array yields null rather than an empty collection, so a bound list gets
-                // no items source.
-                if (Revisions.Length > 0)
+                // A null or empty array yields null rather than an empty collection, so a bound list
+                // gets no items source.
+                if (Revisions != null && Revisions.Length > 0)
                 {
 					// The sort is stable, so revisions with equal VersionNumber keep their JSON
 					// order.
@@ -91,7 +91,7 @@ namespace AlreLix.Model
 		{
 			get
 			{
-				if (Revisions.Length > 0)
+				if (Revisions != null && Revisions.Length > 0)
 				{
 					return true;
 				}
