@@ -30,7 +30,7 @@ namespace MiveNoService
     private readonly List<Workspace> workspaces = new List<Workspace>();
     private readonly Dictionary<int, TreeStructure> trees = new Dictionary<int, TreeStructure>();
     private readonly Dictionary<long, Dictionary<string, byte[]>> revisionFiles = new Dictionary<long, Dictionary<string, byte[]>>();
-    private readonly Dictionary<string, KeyValuePair<string, byte[]>> downloads = new Dictionary<string, KeyValuePair<string, byte[]>>();
+    private readonly Dictionary<string, byte[]> downloads = new Dictionary<string, byte[]>();
     private readonly List<ExternalSource> sources = new List<ExternalSource>();
     private readonly Dictionary<string, string> userCodes = new Dictionary<string, string>();
     private readonly HashSet<string> approvedDeviceCodes = new HashSet<string>();
@@ -141,7 +141,7 @@ namespace MiveNoService
       if (part[0] == "auth")
         return SignIn(request, part[part.Length - 1], ref status);
       if (part[0] == "files" && part.Length == 2 && downloads.ContainsKey(part[1]))
-        return downloads[part[1]].Value;
+        return downloads[part[1]];
       if (part[0] == "api")
       {
         string authorization = request.Headers["Authorization"] ?? "";
@@ -266,7 +266,7 @@ namespace MiveNoService
         }
       }
       string key = Guid.NewGuid().ToString("N");
-      downloads[key] = new KeyValuePair<string, byte[]>(fileName, bytes);
+      downloads[key] = bytes;
       return new DownloadInfo { FileName = fileName, DownloadLink = $"{baseAddress}/files/{key}", ParentFile = revision.FileName };
     }
 
