@@ -252,7 +252,7 @@ namespace PeltaRo
       this.UISetup();
 
       //Cleanup temp exploded AM directory if it still exists, left behind by a previous crash or user error
-      string explodedDir = Path.Combine(Path.GetTempPath(), @"EB9DEC3D-E2F8-4EA1-B2A1-AC736C785F71");
+      string explodedDir = Path.Combine(Path.GetTempPath(), Utils.MiveNoTempFolder);
       // Failure to delete the leftover directory is ignored so that connecting still succeeds.
       if (Directory.Exists(explodedDir))
       {

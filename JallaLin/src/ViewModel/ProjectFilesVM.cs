@@ -430,7 +430,7 @@ namespace JallaLin.ViewModel
                     // open. Opening the same revision twice therefore never reuses a folder, and
                     // ZipFile.ExtractToDirectory, which throws when a target file already exists,
                     // always extracts into an empty folder.
-                    string mainFolder = Path.Combine(System.IO.Path.GetTempPath(), "EB9DEC3D-E2F8-4EA1-B2A1-AC736C785F71");
+                    string mainFolder = Path.Combine(Path.GetTempPath(), Utils.MiveNoTempFolder);
 
                     if (!Directory.Exists(mainFolder))
                         Directory.CreateDirectory(mainFolder);
