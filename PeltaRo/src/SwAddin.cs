@@ -313,21 +313,21 @@ namespace PeltaRo
       
       // These delegates are how the task pane code reaches SOLIDWORKS. They are assigned only once
       // the task pane exists.
-      Utils.GetCurrentDocument = new Utils.Deleg(GetCurrentSWDocument);
-      Utils.SaveActiveDrawingAsDWG = new Utils.SaveAs(SaveActiveDrawingAsDWG);
-      Utils.OpenInSW = new Utils.Open(Open);
-      Utils.SetReadOnlyStateForActiveModel = new System.Action(SetReadOnlyStateForActiveModel);
-      Utils.RestoreStateForModels = new System.Action(RestoreStateForModels);
-      Utils.GetOtherDependenciesDoc = new Utils.Deleg2(GetOtherDependenciesDoc);
+      Utils.GetCurrentDocument = GetCurrentSWDocument;
+      Utils.SaveActiveDrawingAsDWG = SaveActiveDrawingAsDWG;
+      Utils.OpenInSW = Open;
+      Utils.SetReadOnlyStateForActiveModel = SetReadOnlyStateForActiveModel;
+      Utils.RestoreStateForModels = RestoreStateForModels;
+      Utils.GetOtherDependenciesDoc = GetOtherDependenciesDoc;
     }
 
-    public JallaLin.Model.SWDocument GetCurrentSWDocument()
+    public SWDocument GetCurrentSWDocument()
     {
       ModelDoc2 document = (ModelDoc2)SwApp?.ActiveDoc;
       if (document == null)
         return null;
 
-      var doc = new JallaLin.Model.SWDocument();
+      var doc = new SWDocument();
       try
       {
         // NeedsSave is true when the document has never been saved (empty path), when it has
@@ -490,7 +490,7 @@ namespace PeltaRo
       return true;
     }
 
-    private JallaLin.Model.SWDocument GetOtherDependenciesDoc(string docFilePath)
+    private SWDocument GetOtherDependenciesDoc(string docFilePath)
     {
       // Get all dependencies of the specified document
 
@@ -498,7 +498,7 @@ namespace PeltaRo
       bool searchFromTopLevel = true;
       string[] dependencies = SwApp?.GetDocumentDependencies2(docFilePath, options, searchFromTopLevel, false) ?? new string[0];
       
-      var doc = new JallaLin.Model.SWDocument();
+      var doc = new SWDocument();
       doc.RootName = docFilePath;
       doc.CollectPathsFromDependencies(docFilePath, dependencies);
 

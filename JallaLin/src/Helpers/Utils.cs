@@ -9,8 +9,8 @@ namespace JallaLin.Helpers
     {
         public const string MiveNoTempFolder = "EB9DEC3D-E2F8-4EA1-B2A1-AC736C785F71"; //don't modify - it must contain characters that are always filtered out (specifically numbers)
 
-        public delegate SWDocument Deleg2(string docFilePath);
-        public delegate SWDocument Deleg();
+        public delegate SWDocument GetDependenciesDoc(string docFilePath);
+        public delegate SWDocument GetDocument();
 
         public delegate bool SaveAs(string newName);
 
@@ -20,11 +20,11 @@ namespace JallaLin.Helpers
         /// These delegates stay null until assigned elsewhere; invoking one before then throws
         /// NullReferenceException.
         /// </summary>
-        public static Deleg GetCurrentDocument;
+        public static GetDocument GetCurrentDocument;
         public static SaveAs SaveActiveDrawingAsDWG;
         public static Open OpenInSW;
         public static Action SetReadOnlyStateForActiveModel;
         public static Action RestoreStateForModels;
-        public static Deleg2 GetOtherDependenciesDoc;
+        public static GetDependenciesDoc GetOtherDependenciesDoc;
     }
 }
