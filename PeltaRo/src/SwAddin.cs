@@ -560,7 +560,7 @@ namespace PeltaRo
         if (modelDoc.GetType() == (int)swDocumentTypes_e.swDocDRAWING)
           modelDoc.SaveAsSilent(newPath, true);
       }
-      catch (Exception ex)
+      catch (Exception)
       {
         return false;
       }
@@ -632,7 +632,7 @@ namespace PeltaRo
 
         return result;
       }
-      catch (Exception ex)
+      catch (Exception)
       {
         return false;
       }
@@ -658,7 +658,7 @@ namespace PeltaRo
             readOnlyModels.Add(document);
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
@@ -677,7 +677,7 @@ namespace PeltaRo
           if (OpenDocs.Contains(doc))
             doc.SetReadOnlyState(false);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
         }
 
@@ -721,14 +721,13 @@ namespace PeltaRo
         {
           AttachModelDocEventHandler(modDoc);
         }
-        else if (openDocs.Contains(modDoc))
+        else
         {
           //Connect model view events, again to set the task pane for existing parts/assembly/drawings
-          bool connectStatus = false;
           DocumentEventHandler docHandler = (DocumentEventHandler)openDocs[modDoc];
           if (docHandler != null)
           {
-            connectStatus = docHandler.ConnectModelViews();
+            docHandler.ConnectModelViews();
           }
         }
 
@@ -803,12 +802,7 @@ namespace PeltaRo
     {
       // Drops the document from openDocs only and detaches no events itself. An unknown document
       // leaves the table unchanged.
-      DocumentEventHandler docHandler;
-      docHandler = (DocumentEventHandler)openDocs[modDoc];
       openDocs.Remove(modDoc);
-
-      modDoc = null;
-      docHandler = null;
 
       return true;
     }
@@ -827,8 +821,7 @@ namespace PeltaRo
       DocumentEventHandler docHandler;
       // Keys are copied first because each handler removes its own entry, and changing a Hashtable
       // while enumerating it throws.
-      int numKeys = openDocs.Count;
-      object[] keys = new object[numKeys];
+      object[] keys = new object[openDocs.Count];
 
       //Remove all document event handlers        
       openDocs.Keys.CopyTo(keys, 0);
@@ -836,7 +829,6 @@ namespace PeltaRo
       {
         docHandler = (DocumentEventHandler)openDocs[key];
         docHandler.DetachEventHandlers(); //This also removes the pair from the hash
-        docHandler = null;
       }
 
       return true;
