@@ -13,7 +13,7 @@ namespace SydaZa
     /// </summary>
     public static class FileInfo
     {
-        public static AlreLix.Log.Logger myLogger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        public static Logger myLogger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         //=======================
         public static IEnumerable<VaultElement> GetVaultElementCollection(string[] paths)
         {
@@ -25,11 +25,9 @@ namespace SydaZa
         //=====================
         private static string GetVaultName(IEdmVault8 vault, string path)
         {
-            var vaultNameFromPath = string.Empty;
             try
             {
-                vaultNameFromPath = vault.GetVaultNameFromPath(path);
-                return vaultNameFromPath;
+                return vault.GetVaultNameFromPath(path);
             }
             catch (Exception)
             {
@@ -94,15 +92,7 @@ namespace SydaZa
         private static IEdmVault8 GetVault()
         {
             IEdmVault5 vault5 = new EdmVault5Class();
-            IEdmVault8 vault = null;
-            if (vault5 == null)
-            {
-                vault5 = new EdmVault5Class();
-            }
-
-            vault = (IEdmVault8)vault5;
-
-            return vault;
+            return (IEdmVault8)vault5;
         }
         //==============================
         private static void SetInfo(VaultElement element, IEdmFile12 aFile, IEdmVault8 vault)
@@ -147,13 +137,11 @@ namespace SydaZa
                 }
 
                 vaultDataModel.VaultID = GetVaultID(vault);
-                IEdmFile12 file = null;
                 IEdmFolder5 folder;
-                file = (IEdmFile12)vault.GetFileFromPath(path, out folder);
+                IEdmFile12 file = (IEdmFile12)vault.GetFileFromPath(path, out folder);
                 vaultDataModel.FileFullName = path;
-                int currentVersion = 0;
                 object folderId = folder.ID;
-                currentVersion = file.GetLocalVersionNo(ref folderId);
+                int currentVersion = file.GetLocalVersionNo(ref folderId);
                 // A missing local copy marks the element as having an error, but the element is
                 // still filled in and returned.
                 if (currentVersion < 1)
