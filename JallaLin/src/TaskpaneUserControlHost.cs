@@ -2,8 +2,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using JallaLin;
-
 namespace JallaLin
 {
 	/// <summary>
@@ -23,7 +21,7 @@ namespace JallaLin
 			get { return MyProgId; }
 		}
 
-		private System.ComponentModel.IContainer components = null;
+		private IContainer components = null;
 
 		public TaskpaneUserControlHost()
 		{
@@ -58,7 +56,7 @@ namespace JallaLin
 
 		private void InitializeComponent()
 		{
-			this.components = new System.ComponentModel.Container();
+			this.components = new Container();
 			this.AutoScaleMode = AutoScaleMode.Font;
 		}
 	}

@@ -5,7 +5,7 @@ namespace JallaLin.Helpers
     /// <summary>
     /// A non-generic subclass, because XAML cannot name the generic List type directly.
     /// </summary>
-    public class ConditionalEventTriggerCollection : System.Collections.Generic.List<ConditionalEventTrigger>
+    public class ConditionalEventTriggerCollection : List<ConditionalEventTrigger>
     {
     }
 }

@@ -31,8 +31,7 @@ namespace JallaLin.Helpers
         }
         public static void ShowStaticError(Exception ex)
         {
-            // This value is always replaced by one of the branches below.
-            string message = Properties.Resources.Exception;
+            string message;
             // A non-empty exception message always wins, and the type-specific resource text is
             // used only when it is empty. A null ex falls to the else branch and throws on
             // ex.Message.

@@ -40,9 +40,7 @@ namespace JallaLin.Helpers
 
             // Only the presence of the value counts, not its content, which is why enabling writes
             // an empty string.
-            bool useVault = featureTogle != null;
-            
-            return useVault;
+            return featureTogle != null;
         }
 
         public static void SetIntegrationStateAfterPdmInstall()

@@ -36,7 +36,7 @@ namespace JallaLin.Helpers
             }
             catch (Exception)
             {
-                return JallaLin.Helpers.XmlReader.DEFAULT_TIMEOUT;
+                return DEFAULT_TIMEOUT;
             }
         }
     }

@@ -233,7 +233,7 @@ namespace JallaLin.Model
 
                  int workspaceId = CurrentWorkspace.Id;
 
-                RestService.UploadIndividualFiles(workspaceId, filePaths.ToArray(), extFile, directoryId);
+                RestService.UploadIndividualFiles(workspaceId, filePaths, extFile, directoryId);
 
 
             });

@@ -36,25 +36,25 @@ namespace JallaLin.Model
             // VIEWER_MODEL never match.
             if (node.Type.ToUpper() == "DIRECTORY")
             {
-                var test = node as DirectoryNode;
-                if (test.Id == nodeId)
+                var dirNode = node as DirectoryNode;
+                if (dirNode.Id == nodeId)
                     return null;
 
                 // Find searches the whole subtree: a direct child gives this directory, a node further
                 // down gives the parent found below that child. A directory whose own Id matches
                 // returns null.
-                foreach (NodeEntity child in test.Children)
+                foreach (NodeEntity child in dirNode.Children)
                 {
                     var result = Find(child, nodeId);
                     if (result != null)
-                        return result == child ? test : FindParent(child, nodeId);
+                        return result == child ? dirNode : FindParent(child, nodeId);
                 }
             }
             else if (node.Type.ToUpper() == "VIEWER_MODEL")
             {
                 // A VIEWER_MODEL node with a matching Id returns itself, not a directory.
-                var test = node as FileNode;
-                if (test.Id == nodeId)
+                var fileNode = node as FileNode;
+                if (fileNode.Id == nodeId)
                     return node;
             }
             return null;
@@ -71,11 +71,11 @@ namespace JallaLin.Model
         {
             if (node.Type.ToUpper() == "DIRECTORY")
             {
-                var test = node as DirectoryNode;
-                if (test.Id == nodeId)
+                var dirNode = node as DirectoryNode;
+                if (dirNode.Id == nodeId)
                     return node;
 
-                foreach (NodeEntity child in test.Children)
+                foreach (NodeEntity child in dirNode.Children)
                 {
                     var result = Find(child, nodeId);
                     if (result != null)
@@ -84,8 +84,8 @@ namespace JallaLin.Model
             }
             else if (node.Type.ToUpper() == "VIEWER_MODEL")
             {
-                var test = node as FileNode;
-                if (test.Id == nodeId)
+                var fileNode = node as FileNode;
+                if (fileNode.Id == nodeId)
                     return node;
             }
             return null;

@@ -19,7 +19,7 @@ namespace JallaLin.Model
             RevisionsCollection = new ObservableCollection<RevisionDetails_V2>();
             // CurrentRevisionId is preferred. Otherwise the first revision is used, when there is
             // one.
-            if (treeNode.CurrentRevisionId.HasValue && treeNode.CurrentRevisionId.HasValue)
+            if (treeNode.CurrentRevisionId.HasValue)
                 CurrentRevision = treeNode.CurrentRevisionId.Value;
             else if (Revisions != null)
                 CurrentRevision = treeNode.Revisions.First().RevisionId;
@@ -75,8 +75,8 @@ namespace JallaLin.Model
         /// </summary>
         public override NodeEntity Find(NodeEntity node, int nodeId)
         {
-            var test = node as FileNode;
-            if (test.Id == nodeId)
+            var fileNode = node as FileNode;
+            if (fileNode.Id == nodeId)
                 return node;
             else
                 return null;

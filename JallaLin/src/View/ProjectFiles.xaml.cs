@@ -70,17 +70,16 @@ namespace JallaLin.View
         private void TreeViewItem_Collapsed(object sender, RoutedEventArgs e)
         {
             int id = StretchingTreeViewItem.getNodeId(e.OriginalSource as TreeViewItem);
-            var temp = e.OriginalSource as TreeViewItem;
-            var workSpaceId = viewModel.WorkspaceId;
-            
-            // DataContext is expected to be a NodeEntity. The cast throws for anything else.
-            RemoveFromLastExpandedList((NodeEntity)temp.DataContext);
+            var collapsedItem = e.OriginalSource as TreeViewItem;
 
-            if (temp.HasItems)
+            // DataContext is expected to be a NodeEntity. The cast throws for anything else.
+            RemoveFromLastExpandedList((NodeEntity)collapsedItem.DataContext);
+
+            if (collapsedItem.HasItems)
             {
                 // Collapsing children raises their own bubbling Collapsed events, which re-enter
                 // this handler. That clears the whole subtree from lastExpandedNodeInfo.
-                foreach (var item in temp.Items.Cast<Object>().Select(i => ItemContainerGenerator_Tree(temp, i)))
+                foreach (var item in collapsedItem.Items.Cast<Object>().Select(i => ItemContainerGenerator_Tree(collapsedItem, i)))
                 {
                     item.IsExpanded = false;
                 }
@@ -158,8 +157,7 @@ namespace JallaLin.View
                 }
                 nodeId = Convert.ToInt32(tvi.DataContext.GetType().GetProperty(nameof(NodeEntity.Id)).GetValue(tvi.DataContext, null));
             }
-            TreeStructure treeStr = null;
-             treeStr = RestService.getAllChildren(workSpaceId, nodeId, type);
+            TreeStructure treeStr = RestService.getAllChildren(workSpaceId, nodeId, type);
             viewModel.updateItems(treeStr, type);
         }
 

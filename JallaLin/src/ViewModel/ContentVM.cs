@@ -61,7 +61,7 @@ namespace JallaLin.ViewModel
             get
             {
                 // Exact type match, so subclasses do not count. A null page gives false.
-                return this.ContentFrameContent?.GetType() == typeof(JallaLin.View.ProjectFiles);
+                return this.ContentFrameContent?.GetType() == typeof(ProjectFiles);
             }
             set
             {
@@ -73,7 +73,7 @@ namespace JallaLin.ViewModel
         {
             get
             {
-                return this.ContentFrameContent?.GetType() == typeof(JallaLin.View.SettingsPage);
+                return this.ContentFrameContent?.GetType() == typeof(SettingsPage);
             }
             set
             {
@@ -88,7 +88,7 @@ namespace JallaLin.ViewModel
         }
         private void GoToProj ()
         {
-            this.ContentFrameContent = new JallaLin.View.Projects(this.ContentFrame);
+            this.ContentFrameContent = new Projects(this.ContentFrame);
         }
 
         private ICommand logOutCommand;
@@ -101,7 +101,7 @@ namespace JallaLin.ViewModel
             // Ignored while DataProvider is busy, like the update and settings commands.
             if ( DataProvider.Busy ) return;
             DataProvider.LogOut();
-            this.MainFrame.Content = new JallaLin.View.LogIn(this.MainFrame);
+            this.MainFrame.Content = new LogIn(this.MainFrame);
         }
 
         private ICommand updateAppCommand;
@@ -133,7 +133,7 @@ namespace JallaLin.ViewModel
         private void ShowSettings()
         {
             if (DataProvider.Busy) return;
-            this.ContentFrameContent = new JallaLin.View.SettingsPage(ContentFrame);
+            this.ContentFrameContent = new SettingsPage(ContentFrame);
         }
 
         public bool NeedUpdate

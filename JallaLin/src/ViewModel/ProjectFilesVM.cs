@@ -228,7 +228,7 @@ namespace JallaLin.ViewModel
             Items = new ObservableCollection<NodeEntity>();
             // The token source and token are static. Every new instance replaces the token used by
             // all instances.
-            tokenSource = new System.Threading.CancellationTokenSource();
+            tokenSource = new CancellationTokenSource();
             token = tokenSource.Token;
             InitializeRefreshTimer();
             IsPdmInfoActive = RegistryPdmHelper.UsePdmFunctionality();

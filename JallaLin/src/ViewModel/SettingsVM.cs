@@ -16,7 +16,7 @@ namespace JallaLin.ViewModel
         private bool settingsChecked;
         private bool exportPDF;
         private bool settingsEnabled;
-        private System.Windows.Controls.Frame contentFrame;
+        private Frame contentFrame;
 
         public SettingsVM(Frame contentFrame)
         {
