@@ -348,7 +348,7 @@ namespace PeltaRo
           // One path or fewer means only the root was collected, so the document is opened up to
           // see whether it references anything at all.
           if (doc.PathsFromDependencies.Count <= 1)
-            doc.IsEmptyAssambly = IsEmptyAssembly(document);
+            doc.IsEmptyAssembly = IsEmptyAssembly(document);
         }
         else if (document.GetType() == (int)swDocumentTypes_e.swDocPART)
         {
@@ -360,7 +360,7 @@ namespace PeltaRo
             doc.RootName = document.GetPathName();
             doc.CollectPathsFromDependencies(document.GetPathName(), deps);
             if (doc.PathsFromDependencies.Count <= 1)
-              doc.IsEmptyAssambly = IsEmptyAssembly(document);
+              doc.IsEmptyAssembly = IsEmptyAssembly(document);
           }
           else
           {
@@ -527,7 +527,7 @@ namespace PeltaRo
             modelDoc2 = SwApp?.OpenDoc7(docSpec) as ModelDoc2;
 
             // If the open fails, modelDoc2 is null and IsEmptyAssembly reports false.
-            doc.IsEmptyAssambly = IsEmptyAssembly(modelDoc2);
+            doc.IsEmptyAssembly = IsEmptyAssembly(modelDoc2);
           }
           finally
           {
@@ -537,7 +537,7 @@ namespace PeltaRo
         }
         else
         {
-          doc.IsEmptyAssambly = IsEmptyAssembly(modelDoc2);
+          doc.IsEmptyAssembly = IsEmptyAssembly(modelDoc2);
         }
       }
 

@@ -36,11 +36,11 @@ namespace JallaLin.Helpers
 
         public static bool GetSettingsEnabledState()
         {
-            string featureTogle = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\MiveNo", "UsePdmFunctionality", null);
+            string featureToggle = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\MiveNo", "UsePdmFunctionality", null);
 
             // Only the presence of the value counts, not its content, which is why enabling writes
             // an empty string.
-            return featureTogle != null;
+            return featureToggle != null;
         }
 
         public static void SetIntegrationStateAfterPdmInstall()

@@ -264,7 +264,7 @@ namespace JallaLin.Model
                             {
                                 // A return here leaves the lambda, but the finally block still
                                 // restores the model state.
-                                if (swDoc.IsEmptyAssambly && !swDoc.IsVirtual)
+                                if (swDoc.IsEmptyAssembly && !swDoc.IsVirtual)
                                 {
                                     exMessage.ShowWarning(Resources.EmptyAssembly);
                                     return;
@@ -451,7 +451,7 @@ namespace JallaLin.Model
                         {
                             if (swDoc.Type == DocumentType.Assembly)
                             {
-                                if (swDoc.IsEmptyAssambly && !swDoc.IsVirtual)
+                                if (swDoc.IsEmptyAssembly && !swDoc.IsVirtual)
                                 {
                                     exMessage.ShowWarning(Resources.EmptyAssembly);
                                     return;

@@ -25,7 +25,7 @@ namespace JallaLin.Model
         /// </summary>
         public DocumentType Type { get; set; } = DocumentType.Unknown;
 
-        public bool IsEmptyAssambly { get; set; }
+        public bool IsEmptyAssembly { get; set; }
 
         /// <summary>
         /// Document need saving to continue

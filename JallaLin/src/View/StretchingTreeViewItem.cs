@@ -71,8 +71,8 @@ namespace JallaLin.View
             if (nodeType == null)
             {
                 //This is the cases when it is a revision node
-                var nodedFileType = treeViewItem.DataContext.GetType().GetProperty("FileType");
-                if (nodedFileType != null)
+                var nodeFileType = treeViewItem.DataContext.GetType().GetProperty("FileType");
+                if (nodeFileType != null)
                 {
                     isRevisionNode = true;
                 }
@@ -95,8 +95,8 @@ namespace JallaLin.View
             if (nodeType == null )
             {
                 //This is the cases when it is a revision node
-                var nodedFileType = treeViewItem.DataContext.GetType().GetProperty("FileType");
-                if (nodedFileType != null)
+                var nodeFileType = treeViewItem.DataContext.GetType().GetProperty("FileType");
+                if (nodeFileType != null)
                 {
                     nodeId = Convert.ToInt32(treeViewItem.DataContext.GetType().GetProperty("RevisionId").GetValue(treeViewItem.DataContext, null));
                 }

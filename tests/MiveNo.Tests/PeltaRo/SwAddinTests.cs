@@ -184,20 +184,20 @@ namespace MiveNo.Tests.PeltaRo
       addin.ConnectToSW(sw, 1);
 
       ModelDoc2 assembly = Open("b.sldasm");
-      Assert.True(Utils.GetCurrentDocument().IsEmptyAssambly);
+      Assert.True(Utils.GetCurrentDocument().IsEmptyAssembly);
       assembly.Configurations["Default"].RootComponent.Children.Add(new Component());
-      Assert.False(Utils.GetCurrentDocument().IsEmptyAssambly);
+      Assert.False(Utils.GetCurrentDocument().IsEmptyAssembly);
 
       ModelDoc2 referencing = Open("c.sldasm");
       referencing.Features.Add(new Feature());
       referencing.Features.Add(new Feature { ExternalFileReferences = 1 });
-      Assert.False(Utils.GetCurrentDocument().IsEmptyAssambly);
+      Assert.False(Utils.GetCurrentDocument().IsEmptyAssembly);
 
       // A part's configuration has no root component.
       Open("d.sldprt").Dependencies = new[] { "plate.sldprt" };
       SWDocument part = Utils.GetCurrentDocument();
       Assert.False(part.HasErrors);
-      Assert.True(part.IsEmptyAssambly);
+      Assert.True(part.IsEmptyAssembly);
     }
 
     [Fact]
@@ -227,16 +227,16 @@ namespace MiveNo.Tests.PeltaRo
       string lone = NewFile("lone.sldasm");
 
       Assert.Equal(new[] { assembly, plate }, Utils.GetOtherDependenciesDoc(assembly).PathsFromDependencies);
-      Assert.True(Utils.GetOtherDependenciesDoc(lone).IsEmptyAssambly);
+      Assert.True(Utils.GetOtherDependenciesDoc(lone).IsEmptyAssembly);
       Assert.Null(sw.GetOpenDocument(assembly));
       Assert.Null(sw.GetOpenDocument(lone));
       Assert.Empty(addin.OpenDocs);
 
       ModelDoc2 open = Open("c.sldasm");
       open.Configurations["Default"].RootComponent.Children.Add(new Component());
-      Assert.False(Utils.GetOtherDependenciesDoc(open.GetPathName()).IsEmptyAssambly);
+      Assert.False(Utils.GetOtherDependenciesDoc(open.GetPathName()).IsEmptyAssembly);
       Assert.Same(open, sw.GetOpenDocument(open.GetPathName()));
-      Assert.True(Utils.GetOtherDependenciesDoc(Open("d.sldprt").GetPathName()).IsEmptyAssambly);
+      Assert.True(Utils.GetOtherDependenciesDoc(Open("d.sldprt").GetPathName()).IsEmptyAssembly);
     }
 
     [Fact]
